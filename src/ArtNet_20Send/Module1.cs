@@ -1,121 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using static System.Runtime.InteropServices.CallingConvention;
+
 internal partial class Module1 {
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "malloc", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* @new(uint p0);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_destroy(void* p0);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* artnet_new(sbyte* p0, int p1);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "inet_ntoa", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte* inet_ntoa(in_addr p0);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_nl_get_length(void* p0);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_start(void* p0);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_set_subnet_addr(void* p0, byte p1);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe uint artnet_get_sd(void* p0);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "select", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int select(int p0, fd_set* p1, fd_set* p2, fd_set* p3, timeval* p4);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_set_long_name(void* p0, sbyte* p1);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "free", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void delete(void* p0);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_set_port_type(void* p0, int p1, artnet_port_settings_t p2, artnet_port_data_code p3);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "strncpy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte* strncpy(sbyte* p0, sbyte* p1, uint p2);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_set_short_name(void* p0, sbyte* p1);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_stop(void* p0);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_set_port_addr(void* p0, int p1, artnet_port_dir_t p2, byte p3);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_send_poll(void* p0, sbyte* p1, artnet_ttm_value_t p2);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_read(void* p0, int p1);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe artnet_node_entry_s* artnet_nl_first(void* p0);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe byte* artnet_read_dmx(void* p0, int p1, int* p2);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe artnet_node_entry_s* artnet_nl_next(void* p0);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "memmove", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* memmove(void* p0, void* p1, uint p2);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_send_dmx(void* p0, int p1, short p2, byte* p3, artnet_node_entry_s* p4);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int artnet_disable_port(void* p0, int p1, artnet_port_dir_t p2);
 
+    [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* artnet_get_nl(void* p0);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [DllImport("artnet", CallingConvention = Cdecl)]
+    internal static extern unsafe int artnet_set_dmx_handler(void* p0, void* p1, void* p2);
+
+    [DllImport("artnet", CallingConvention = Cdecl)]
+    internal static extern unsafe int artnet_set_handler(void* p0, artnet_handler_name_t p1, void* p2, void* p3);
+
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "strstr", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte* strstr(sbyte* p0, sbyte* p1);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "strncat", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte* strncat(sbyte* p0, sbyte* p1, uint p2);
 
-    [System.Runtime.InteropServices.DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "Sleep", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
     internal static extern void Sleep(uint p0);
@@ -346,5 +376,305 @@ internal partial class Module1 {
         *(int*)(info + 376) = 0;
         *(void**)(info + 416) = (void*)sHandleMessageProc;
         *(void**)(info + 448) = (void*)sDisposeActorDataProc;
+    }
+
+    internal const int PORT_STATUS_ACT_MASK = 0x80;
+
+    internal const int PORT_STATUS_DISABLED_MASK = 0x08;
+
+    // The open nodes (CArtNetNode*).
+    internal static readonly List<IntPtr> sNodes = new List<IntPtr>();
+
+    internal static unsafe readonly sbyte* sActorName = (sbyte*)Marshal.StringToHGlobalAnsi("ArtNet Send");
+
+    // One line an input: direction, name, type, default.
+    internal static unsafe readonly sbyte* sPropertyDefinitionString = (sbyte*)Marshal.StringToHGlobalAnsi(
+        "input ip text 127.0.0.1\n" +
+        "input subnet number 0\n" +
+        "input port number 0\n" +
+        "input target text\n" +
+        "input interval number 25\n" +
+        "input channel number 1\n" +
+        "input data mutable 0\n");
+
+    internal static readonly string[] sHelpStrings = {
+        "Sends DMX512 values over Art-Net.",
+        "Local IP address.",
+        "Art-Net sub-net.",
+        "Art-Net port (universe).",
+        "Long name of the node to send to; empty broadcasts.",
+        "Least ms between two sends.",
+        "First channel (1-512) that data sets.",
+        "A number sets the channel; text, two hex digits a channel from there on."
+    };
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate int ActorProc(IsadoraParameters* ip, ActorInfo* inActorInfo);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate int ActivateActorProc(IsadoraParameters* ip, ActorInfo* inActorInfo, int inActivate);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate sbyte* GetParameterStringProc(IsadoraParameters* ip, ActorInfo* inActorInfo);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate int GetHelpStringProc(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, sbyte* outHelpString, int inMaxLen);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate int PropertyChangedProc(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, ValueInfo* inValue, int inInitialValue);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate int GetPropertyDisplayValueProc(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, ValueInfo* inValue, sbyte* outDisplayValue, int inMaxLen);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate int PropertyTypeChangedProc(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, ValueInfo* inValue);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate void HandleMessageProc(IsadoraParameters* ip, int inMessage, void* inData, void* inRefCon);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate void DisposeActorDataProc(IsadoraParameters* ip, void* inActorData);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate int DmxHandlerProc(void* inNode, int inPort, void* inRefCon);
+
+    [UnmanagedFunctionPointer(Cdecl)]
+    internal unsafe delegate int ReplyHandlerProc(void* inNode, void* inPacket, void* inRefCon);
+
+    // A function pointer for native code; the delegate is kept alive.
+    internal static IntPtr Proc(Delegate proc) {
+        GCHandle.Alloc(proc);
+        return Marshal.GetFunctionPointerForDelegate(proc);
+    }
+
+    internal static unsafe readonly IntPtr sCreateActorProc = Proc(new ActorProc(CreateActor));
+    internal static unsafe readonly IntPtr sDisposeActorProc = Proc(new ActorProc(DisposeActor));
+    internal static unsafe readonly IntPtr sActivateActorProc = Proc(new ActivateActorProc(ActivateActor));
+    internal static unsafe readonly IntPtr sGetParameterStringProc = Proc(new GetParameterStringProc(GetParameterString));
+    internal static unsafe readonly IntPtr sGetHelpStringProc = Proc(new GetHelpStringProc(GetHelpString));
+    internal static unsafe readonly IntPtr sPropertyChangedProc = Proc(new PropertyChangedProc(PropertyChanged));
+    internal static unsafe readonly IntPtr sGetPropertyDisplayValueProc = Proc(new GetPropertyDisplayValueProc(GetPropertyDisplayValue));
+    internal static unsafe readonly IntPtr sPropertyTypeChangedProc = Proc(new PropertyTypeChangedProc(PropertyTypeChanged));
+    internal static unsafe readonly IntPtr sHandleMessageProc = Proc(new HandleMessageProc(HandleMessage));
+    internal static unsafe readonly IntPtr sDisposeActorDataProc = Proc(new DisposeActorDataProc(DisposeActorData));
+    internal static unsafe readonly IntPtr sDmxHandlerProc = Proc(new DmxHandlerProc(DmxHandler));
+    internal static unsafe readonly IntPtr sReplyHandlerProc = Proc(new ReplyHandlerProc(ReplyHandler));
+
+    internal static unsafe byte* NewZeroed(uint size) {
+        byte* block = (byte*)@new(size);
+        for (uint index = 0u; index < size; index++) {
+            block[index] = 0;
+        }
+        return block;
+    }
+
+    internal static unsafe void InitPort(CArtNetPort* port, CArtNetNode* node, byte inPort) {
+        *(CArtNetNode**)((byte*)port + 4) = node;
+        *((byte*)port + 8) = inPort;
+        *((byte*)port + 9) = (byte)(((byte*)port - ((byte*)node + 88)) / 532);
+        EnablePort(node, *((byte*)port + 9), inPort);
+    }
+
+    internal static unsafe CArtNetPort* GetPort(in_addr inAddress, byte inSubNet, byte inPort, int inNodeType) {
+        foreach (IntPtr entry in sNodes) {
+            CArtNetNode* node = (CArtNetNode*)entry;
+            if (*(int*)((byte*)node + 4) == inNodeType && *(uint*)((byte*)node + 8) == inAddress.s_addr && *((byte*)node + 12) == inSubNet) {
+                CArtNetPort* port = FindPort(node, inPort);
+                if (port == null && HasFreePort(node)) {
+                    port = AddPort(node, inPort);
+                }
+                if (port != null) {
+                    *(int*)node = *(int*)node + 1;
+                    return port;
+                }
+            }
+        }
+        byte* newNode = NewZeroed(2232u);
+        *(int*)newNode = 1;
+        *(int*)(newNode + 4) = inNodeType;
+        *(in_addr*)(newNode + 8) = inAddress;
+        *(newNode + 12) = inSubNet;
+        OpenNode((CArtNetNode*)newNode);
+        sNodes.Add((IntPtr)newNode);
+        return AddPort((CArtNetNode*)newNode, inPort);
+    }
+
+    internal static unsafe void OpenNode(CArtNetNode* node) {
+        void* artNetNode = artnet_new(inet_ntoa(*(in_addr*)((byte*)node + 8)), 0);
+        *(void**)((byte*)node + 2216) = artNetNode;
+        strncpy((sbyte*)node + 16, sActorName, 63u);
+        artnet_set_short_name(artNetNode, sActorName);
+        artnet_set_long_name(artNetNode, (sbyte*)node + 16);
+        artnet_set_subnet_addr(artNetNode, *((byte*)node + 12));
+        artnet_set_dmx_handler(artNetNode, (void*)sDmxHandlerProc, node);
+        artnet_set_handler(artNetNode, artnet_handler_name_t.ARTNET_REPLY_HANDLER, (void*)sReplyHandlerProc, node);
+        if (artnet_start(artNetNode) == 0) {
+            *((byte*)node + 2224) = 1;
+        }
+        *(int*)((byte*)node + 2220) = (int)artnet_get_sd(artNetNode);
+        artnet_send_poll(artNetNode, null, artnet_ttm_value_t.ARTNET_TTM_DEFAULT);
+    }
+
+    internal static unsafe void ReleaseNode(CArtNetNode* node) {
+        *(int*)node = *(int*)node - 1;
+        if (*(int*)node > 0) {
+            return;
+        }
+        for (uint index = 0u; index < 4u; index++) {
+            if (*(void**)((byte*)node + 92 + index * 532u) != null) {
+                DisablePort(node, (byte)index);
+            }
+        }
+        CloseNode(node);
+        sNodes.Remove((IntPtr)node);
+        delete(node);
+    }
+
+    internal static unsafe void ReadNode(CArtNetNode* node) {
+        int socket = *(int*)((byte*)node + 2220);
+        fd_set readSet = new fd_set();
+        timeval timeout = new timeval();
+        readSet.fds_bits[socket / 32] |= 1 << (socket % 32);
+        if (select(socket + 1, &readSet, null, null, &timeout) > 0) {
+            artnet_read(*(void**)((byte*)node + 2216), 0);
+        }
+    }
+
+    internal static unsafe int HandleDmx(CArtNetNode* node, void* inNode, int inPort) {
+        byte* port = (byte*)node + 88 + inPort * 532;
+        int length;
+        byte* data = artnet_read_dmx(inNode, inPort, &length);
+        if (data != null) {
+            memmove(port + 12, data, (uint)length);
+            *(int*)(port + 524) = length;
+        }
+        return 0;
+    }
+
+    internal static unsafe void SendPortDMX(CArtNetPort* port, byte* inDMXData, uint inDMXDataLen) {
+        CArtNetNode* owner = *(CArtNetNode**)((byte*)port + 4);
+        if (owner != null) {
+            artnet_send_dmx(*(void**)((byte*)owner + 2216), *((byte*)port + 9), (short)inDMXDataLen, inDMXData, null);
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal static unsafe bool GetNodeInfo(CArtNetNode* node, byte* outIPAddress4Bytes, ushort* outSubNet, byte* outPorts, byte* outPortEnable, sbyte* outName256Bytes) {
+        *(uint*)outIPAddress4Bytes = *(uint*)((byte*)node + 8);
+        *outSubNet = *((byte*)node + 12);
+        for (uint index = 0u; index < 4u; index++) {
+            byte* port = (byte*)node + 88 + index * 532u;
+            outPorts[index] = *(port + 8);
+            outPortEnable[index] = (byte)(*(void**)(port + 4) != null ? 1 : 0);
+        }
+        strncpy(outName256Bytes, (sbyte*)node + 16, 256u);
+        return true;
+    }
+
+    internal static unsafe void WriteText(string inText, sbyte* outText, int inMaxLen) {
+        int index = 0;
+        for (; index < inText.Length && index < inMaxLen - 1; index++) {
+            outText[index] = (sbyte)inText[index];
+        }
+        outText[index] = 0;
+    }
+
+    internal static unsafe int CreateActor(IsadoraParameters* ip, ActorInfo* inActorInfo) {
+        *(byte**)((byte*)inActorInfo + 304) = NewZeroed(936u);
+        return 0;
+    }
+
+    internal static unsafe int DisposeActor(IsadoraParameters* ip, ActorInfo* inActorInfo) {
+        return ActivateActor(ip, inActorInfo, 0);
+    }
+
+    internal static unsafe void DisposeActorData(IsadoraParameters* ip, void* inActorData) {
+        delete(inActorData);
+    }
+
+    internal static unsafe int ActivateActor(IsadoraParameters* ip, ActorInfo* inActorInfo, int inActivate) {
+        byte* info = *(byte**)((byte*)inActorInfo + 304);
+        CArtNetPort* port = *(CArtNetPort**)(info + 916);
+        if (inActivate != 0) {
+            *(CArtNetPort**)(info + 916) = GetPort(*(in_addr*)info, (byte)*(int*)(info + 4), (byte)*(int*)(info + 8), 2);
+        } else if (port != null) {
+            ReleasePort(port);
+            *(CArtNetPort**)(info + 916) = null;
+        }
+        return 0;
+    }
+
+    internal static unsafe int GetHelpString(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, sbyte* outHelpString, int inMaxLen) {
+        if ((uint)inPropertyIndex1 < (uint)sHelpStrings.Length) {
+            WriteText(sHelpStrings[inPropertyIndex1], outHelpString, inMaxLen);
+        }
+        return 0;
+    }
+
+    internal static unsafe int PropertyChanged(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, ValueInfo* inValue, int inInitialValue) {
+        byte* info = *(byte**)((byte*)inActorInfo + 304);
+        int number = *(int*)((byte*)inValue + 4);
+        sbyte* text = *(sbyte**)((byte*)inValue + 8);
+        int channel = *(int*)(info + 12) - 1;
+        byte high;
+        byte low;
+        System.Net.IPAddress address;
+        if (inPropertyIndex1 == 1 && System.Net.IPAddress.TryParse(new string(text), out address)) {
+            *(int*)info = BitConverter.ToInt32(address.GetAddressBytes(), 0);
+        } else if (inPropertyIndex1 == 2 || inPropertyIndex1 == 3) {
+            *(int*)(info + 4 * (inPropertyIndex1 - 1)) = number;
+        } else if (inPropertyIndex1 == 4) {
+            strncpy((sbyte*)info + 264, text, 131u);
+        } else if (inPropertyIndex1 == 5) {
+            *(int*)(info + 396) = number;
+        } else if (inPropertyIndex1 == 6) {
+            *(int*)(info + 12) = number;
+        } else if (inPropertyIndex1 == 7) {
+            if (*(int*)inValue == 1 && (uint)channel < 512u) {
+                info[400 + channel] = (byte)number;
+            }
+            while (*(int*)inValue == 2 && (uint)channel < 512u && HexCharToNybble(text[0], &high) && HexCharToNybble(text[1], &low)) {
+                info[400 + channel] = (byte)(high << 4 | low);
+                channel++;
+                text += 2;
+            }
+            TransmitArtNet(ip, inActorInfo);
+        }
+        if (inPropertyIndex1 <= 3 && *(void**)(info + 916) != null) {
+            ActivateActor(ip, inActorInfo, 0);
+            ActivateActor(ip, inActorInfo, 1);
+        }
+        return 0;
+    }
+
+    internal static unsafe int PropertyTypeChanged(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, ValueInfo* inValue) {
+        return PropertyChanged(ip, inActorInfo, inPropertyIndex1, inValue, 0);
+    }
+
+    internal static unsafe int GetPropertyDisplayValue(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, ValueInfo* inValue, sbyte* outDisplayValue, int inMaxLen) {
+        CArtNetPort* port = *(CArtNetPort**)(*(byte**)((byte*)inActorInfo + 304) + 916);
+        byte* ipAddress = stackalloc byte[12];
+        ushort subNet;
+        sbyte* name = stackalloc sbyte[256];
+        if (inPropertyIndex1 == 3 && port != null && GetPortInfo(port, ipAddress, &subNet, ipAddress + 4, ipAddress + 8, name)) {
+            WriteText(new string(inet_ntoa(*(in_addr*)ipAddress)) + " sub-net " + subNet + " port " + ipAddress[4 + *((byte*)port + 9)], outDisplayValue, inMaxLen);
+            return 1;
+        }
+        if (inPropertyIndex1 == 4 && port != null) {
+            WriteText(*(int*)((byte*)*(CArtNetNode**)((byte*)port + 4) + 2228) + " nodes answered", outDisplayValue, inMaxLen);
+            return 1;
+        }
+        return 0;
+    }
+
+    internal static unsafe void HandleMessage(IsadoraParameters* ip, int inMessage, void* inData, void* inRefCon) {
+        byte* info = *(byte**)((byte*)inRefCon + 304);
+        CArtNetPort* port = *(CArtNetPort**)(info + 916);
+        if (port != null) {
+            ReadNode(*(CArtNetNode**)((byte*)port + 4));
+            if (*(info + 928) != 0) {
+                TransmitArtNet(ip, (ActorInfo*)inRefCon);
+            }
+        }
     }
 }
