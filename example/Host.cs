@@ -12,7 +12,6 @@ internal static unsafe class Host {
         return Marshal.GetDelegateForFunctionPointer<T>(*(IntPtr*)((byte*)actor + offset));
     }
 
-    // The lines of the parameter string: direction, name, type, default.
     internal static string[][] Inputs(ActorInfo* actor) {
         string text = new string(Proc<Module1.GetParameterStringProc>(actor, 332)(ip, actor));
         return text.Trim().Split('\n').Select(line => line.Split(' ')).ToArray();

@@ -67,9 +67,10 @@ internal static unsafe class Tests {
         return packet;
     }
 
-    // From the peer to the actors' node on 127.0.0.1.
+    // From the peer to the actors' node on 127.0.0.1, which reads it next.
     static void Send(byte[] packet) {
         sPeer.SendTo(packet, new IPEndPoint(IPAddress.Loopback, 6454));
+        System.Threading.Thread.Sleep(50);
     }
 
     static void Registration() {
