@@ -196,7 +196,7 @@ static void receive_reply(node_t *n, uint8_t *p) {
         n->on_reply(n, p, n->reply_data);
 }
 
-/* Keeps the ArtDmx p for each enabled output port of its universe. */
+/* Keeps the ArtDmx p for the enabled output ports of its universe. */
 static void receive_dmx(node_t *n, uint8_t *p, int received) {
     int length = p[16] << 8 | p[17];
     if (length > 512 || length > received - 18 || p[15] != 0)

@@ -653,11 +653,12 @@ internal partial class Module1 {
 
     internal static unsafe int GetPropertyDisplayValue(IsadoraParameters* ip, ActorInfo* inActorInfo, int inPropertyIndex1, ValueInfo* inValue, sbyte* outDisplayValue, int inMaxLen) {
         CArtNetPort* port = *(CArtNetPort**)(*(byte**)((byte*)inActorInfo + 304) + 916);
-        byte* ipAddress = stackalloc byte[12];
+        // IP address, then the 4 port addresses, then whether each port is used.
+        byte* node = stackalloc byte[12];
         ushort subNet;
         sbyte* name = stackalloc sbyte[256];
-        if (inPropertyIndex1 == 3 && port != null && GetPortInfo(port, ipAddress, &subNet, ipAddress + 4, ipAddress + 8, name)) {
-            WriteText(new string(inet_ntoa(*(in_addr*)ipAddress)) + " sub-net " + subNet + " port " + ipAddress[4 + *((byte*)port + 9)], outDisplayValue, inMaxLen);
+        if (inPropertyIndex1 == 3 && port != null && GetPortInfo(port, node, &subNet, node + 4, node + 8, name)) {
+            WriteText(new string(inet_ntoa(*(in_addr*)node)) + " sub-net " + subNet + " port " + node[4 + *((byte*)port + 9)], outDisplayValue, inMaxLen);
             return 1;
         }
         if (inPropertyIndex1 == 4 && port != null) {
