@@ -22,7 +22,7 @@ build: $(MONO)/usr/bin/mono-sgen
 	$(CC32) -shared -fPIC -O2 -Wall -o $(OUT)/libartnet.so stubs/artnet.c
 	dotnet build tests/Tests.csproj
 
-# Debian's 32-bit Mono runtime, unpacked here beside the native class libraries, and a 32-bit C compiler.
+# Debian's 32-bit Mono runtime, unpacked here, and a 32-bit C compiler.
 $(MONO)/usr/bin/mono-sgen:
 	dpkg --add-architecture $(ARCH)
 	apt-get update

@@ -63,7 +63,6 @@ internal static unsafe class Host {
 
     private static void Main(string[] args) {
         ActorInfo* actor = Create();
-        Console.WriteLine(new string(*(sbyte**)((byte*)actor + 24)));
         foreach (string arg in args) {
             Set(actor, arg.Split('=')[0], arg.Substring(arg.IndexOf('=') + 1));
         }

@@ -51,7 +51,6 @@ _Static_assert(offsetof(entry_t, long_name) == 32, "long name of a node list ent
 
 node_t *artnet_new(const char *ip, int verbose) {
     node_t *n = calloc(1, sizeof *n);
-    n->sd = -1;
     inet_aton(ip, &n->ip);
     n->broadcast.s_addr = n->ip.s_addr | htonl(0x00FFFFFF);
     return n;

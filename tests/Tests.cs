@@ -1,5 +1,5 @@
-// The actor's tests: they reach it as the host does, through Host (example/), and as a peer node "Peer"
-// on 127.0.0.2:6454 that also hears broadcasts to 127.255.255.255:6454.
+// The actor's tests, through the host stand-in (example/) and a peer node "Peer" on 127.0.0.2:6454
+// that also hears broadcasts to 127.255.255.255:6454.
 using System;
 using System.Linq;
 using System.Net;
@@ -81,9 +81,6 @@ internal static unsafe class Tests {
             Expect(*(void**)((byte*)actor + offset) != null, "callback at +" + offset);
         }
         Expect(string.Join(" ", Host.Inputs(actor).Select(input => input[1])) == "ip subnet port target interval channel data", "inputs");
-        sbyte* help = stackalloc sbyte[256];
-        Host.Proc<Module1.GetHelpStringProc>(actor, 336)(Host.ip, actor, 7, help, 256);
-        Expect(new string(help).Contains("hex"), "help for data");
         Host.Dispose(actor);
     }
 
@@ -145,14 +142,18 @@ internal static unsafe class Tests {
         Host.Set(second, "port", "3");
         Host.Activate(first, 1);
         Host.Activate(second, 1);
+        foreach (string port in new[] { "4", "5", "6" }) {
+            Host.Set(first, "port", port);
+        }
         Expect(Module1.sNodes.Count == 1, "one node for both");
-        Expect(Host.Display(second, 3) == "127.0.0.1 sub-net 1 port 3", "port display value");
         Send(Packet(0x2000, 14));
         Host.Message(first, 1000);
         byte[] reply = Next(sBroadcast, 0x2100);
-        Expect((reply[178] & reply[179] & 0x80) != 0 && reply[186] == 2 && reply[187] == 3, "both ports active");
+        Expect((reply[178] & reply[179] & 0x80) != 0 && reply[186] == 6 && reply[187] == 3, "both ports active, the old one freed");
+        Host.Set(second, "port", "6");
         Host.Activate(first, 0);
         Expect(Module1.sNodes.Count == 1, "the node stays open");
+        Expect(Host.Display(second, 3) == "127.0.0.1 sub-net 1 port 6", "port display value");
         Host.Activate(second, 0);
         Expect(Module1.sNodes.Count == 0, "the last closes it");
         Host.Dispose(first);

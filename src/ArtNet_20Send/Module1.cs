@@ -296,6 +296,11 @@ internal partial class Module1 {
     internal static unsafe void ReleasePort(CArtNetPort* port) {
         CArtNetNode* owner = *(CArtNetNode**)((byte*)port + 4);
         if (owner != null) {
+            *(int*)port = *(int*)port - 1;
+            if (*(int*)port == 0) {
+                DisablePort(owner, *((byte*)port + 9));
+                *(CArtNetNode**)((byte*)port + 4) = null;
+            }
             ReleaseNode(owner);
         }
     }
@@ -485,18 +490,18 @@ internal partial class Module1 {
                 }
                 if (port != null) {
                     *(int*)node = *(int*)node + 1;
+                    *(int*)port = *(int*)port + 1;
                     return port;
                 }
             }
         }
         byte* newNode = NewZeroed(2232u);
-        *(int*)newNode = 1;
         *(int*)(newNode + 4) = inNodeType;
         *(in_addr*)(newNode + 8) = inAddress;
         *(newNode + 12) = inSubNet;
         OpenNode((CArtNetNode*)newNode);
         sNodes.Add((IntPtr)newNode);
-        return AddPort((CArtNetNode*)newNode, inPort);
+        return GetPort(inAddress, inSubNet, inPort, inNodeType);
     }
 
     internal static unsafe void OpenNode(CArtNetNode* node) {
@@ -558,7 +563,6 @@ internal partial class Module1 {
         }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool GetNodeInfo(CArtNetNode* node, byte* outIPAddress4Bytes, ushort* outSubNet, byte* outPorts, byte* outPortEnable, sbyte* outName256Bytes) {
         *(uint*)outIPAddress4Bytes = *(uint*)((byte*)node + 8);
         *outSubNet = *((byte*)node + 12);
