@@ -296,6 +296,7 @@ internal partial class Module1 {
     internal static unsafe void ReleasePort(CArtNetPort* port) {
         CArtNetNode* owner = *(CArtNetNode**)((byte*)port + 4);
         if (owner != null) {
+            // A port's +0 counts the actors holding it, as a node's does.
             *(int*)port = *(int*)port - 1;
             if (*(int*)port == 0) {
                 DisablePort(owner, *((byte*)port + 9));
@@ -524,11 +525,6 @@ internal partial class Module1 {
         *(int*)node = *(int*)node - 1;
         if (*(int*)node > 0) {
             return;
-        }
-        for (uint index = 0u; index < 4u; index++) {
-            if (*(void**)((byte*)node + 92 + index * 532u) != null) {
-                DisablePort(node, (byte)index);
-            }
         }
         CloseNode(node);
         sNodes.Remove((IntPtr)node);
