@@ -13,15 +13,15 @@ internal static unsafe class Host {
     }
 
     internal static string[][] Inputs(ActorInfo* actor) {
-        string text = new string(Proc<Module1.GetParameterStringProc>(actor, 332)(ip, actor));
+        string text = new string(Proc<ArtNetSend.GetParameterStringProc>(actor, 332)(ip, actor));
         return text.Trim().Split('\n').Select(line => line.Split(' ')).ToArray();
     }
 
     // An actor with every input at its default.
     internal static ActorInfo* Create() {
         ActorInfo* actor = (ActorInfo*)Marshal.AllocHGlobal(sizeof(ActorInfo));
-        Module1.GetActorInfo(null, actor);
-        Proc<Module1.ActorProc>(actor, 320)(ip, actor);
+        ArtNetSend.GetActorInfo(null, actor);
+        Proc<ArtNetSend.ActorProc>(actor, 320)(ip, actor);
         foreach (string[] input in Inputs(actor)) {
             Set(actor, input[1], input.Length > 3 ? input[3] : "", 1);
         }
@@ -36,28 +36,28 @@ internal static unsafe class Host {
         if (inputs[index][2] != "text" && int.TryParse(text, out value.number)) {
             value.type = 1;
         }
-        Proc<Module1.PropertyChangedProc>(actor, 344)(ip, actor, index + 1, &value, initial);
+        Proc<ArtNetSend.PropertyChangedProc>(actor, 344)(ip, actor, index + 1, &value, initial);
         Marshal.FreeHGlobal((IntPtr)value.text);
     }
 
     internal static void Activate(ActorInfo* actor, int activate) {
-        Proc<Module1.ActivateActorProc>(actor, 328)(ip, actor, activate);
+        Proc<ArtNetSend.ActivateActorProc>(actor, 328)(ip, actor, activate);
     }
 
     // The host's periodic message, at a host time in ms.
     internal static void Message(ActorInfo* actor, int time) {
         *(int*)((byte*)ip + 16) = time;
-        Proc<Module1.HandleMessageProc>(actor, 416)(ip, 0, null, actor);
+        Proc<ArtNetSend.HandleMessageProc>(actor, 416)(ip, 0, null, actor);
     }
 
     internal static string Display(ActorInfo* actor, int index1) {
         sbyte* text = stackalloc sbyte[256];
-        return Proc<Module1.GetPropertyDisplayValueProc>(actor, 368)(ip, actor, index1, null, text, 256) != 0 ? new string(text) : "";
+        return Proc<ArtNetSend.GetPropertyDisplayValueProc>(actor, 368)(ip, actor, index1, null, text, 256) != 0 ? new string(text) : "";
     }
 
     internal static void Dispose(ActorInfo* actor) {
-        Proc<Module1.ActorProc>(actor, 324)(ip, actor);
-        Proc<Module1.DisposeActorDataProc>(actor, 448)(ip, *(void**)((byte*)actor + 304));
+        Proc<ArtNetSend.ActorProc>(actor, 324)(ip, actor);
+        Proc<ArtNetSend.DisposeActorDataProc>(actor, 448)(ip, *(void**)((byte*)actor + 304));
         Marshal.FreeHGlobal((IntPtr)actor);
     }
 

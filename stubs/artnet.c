@@ -1,4 +1,4 @@
-/* Stand-in for libartnet: only the functions that Module1.cs calls, doing the real Art-Net work
+/* Stand-in for libartnet: only the functions that ArtNetSend.cs calls, doing the real Art-Net work
  * over UDP port 6454. The Makefile builds it as the 32-bit libartnet.so beside the plug-in. */
 #include <arpa/inet.h>
 #include <stddef.h>
@@ -44,7 +44,7 @@ typedef struct {
     entry_t list[16];   /* the node list: the nodes that answered a poll */
 } node_t;
 
-/* Module1's EnablePort and DisablePort write the ports' status bytes here. */
+/* ArtNetSend's EnablePort and DisablePort write the ports' status bytes here. */
 _Static_assert(offsetof(node_t, in[1].status) == 375 + 24, "input port status");
 _Static_assert(offsetof(node_t, out[1].status) == 475 + 1592, "output port status");
 _Static_assert(offsetof(entry_t, long_name) == 32, "long name of a node list entry");
@@ -95,7 +95,7 @@ int artnet_set_dmx_handler(node_t *n, int (*handler)(void *, int, void *), void 
     return 0;
 }
 
-/* Module1 sets only the reply handler. */
+/* ArtNetSend sets only the reply handler. */
 int artnet_set_handler(node_t *n, int which, int (*handler)(void *, void *, void *), void *data) {
     n->on_reply = handler;
     n->reply_data = data;
@@ -139,7 +139,7 @@ static int send_packet(node_t *n, uint8_t *p, int opcode, size_t length, struct 
     return sendto(n->sd, p, length, 0, (struct sockaddr *)&addr, sizeof addr) == (ssize_t)length ? 0 : -1;
 }
 
-/* Module1 polls every node (ip NULL): the poll is broadcast. */
+/* ArtNetSend polls every node (ip NULL): the poll is broadcast. */
 int artnet_send_poll(node_t *n, const char *ip, int ttm) {
     uint8_t p[14] = { 0 };
     p[11] = 14;

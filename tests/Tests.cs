@@ -106,7 +106,7 @@ internal static unsafe class Tests {
         Host.Message(actor, 1300);
         Host.Set(actor, "channel", "5");
         ValueInfo number = new ValueInfo { type = 1, number = 7 };
-        Host.Proc<Module1.PropertyTypeChangedProc>(actor, 372)(Host.ip, actor, 7, &number);
+        Host.Proc<ArtNetSend.PropertyTypeChangedProc>(actor, 372)(Host.ip, actor, 7, &number);
         Expect(Next(sBroadcast, 0x5000)[22] == 7, "a number sets the channel");
         Host.Set(actor, "port", "5");
         Host.Message(actor, 1400);
@@ -145,31 +145,31 @@ internal static unsafe class Tests {
         foreach (string port in new[] { "4", "5", "6" }) {
             Host.Set(first, "port", port);
         }
-        Expect(Module1.sNodes.Count == 1, "one node for both");
+        Expect(ArtNetSend.sNodes.Count == 1, "one node for both");
         Send(Packet(0x2000, 14));
         Host.Message(first, 1000);
         byte[] reply = Next(sBroadcast, 0x2100);
         Expect((reply[178] & reply[179] & 0x80) != 0 && reply[186] == 6 && reply[187] == 3, "both ports active, the old one freed");
         Host.Set(second, "port", "6");
         Host.Activate(first, 0);
-        Expect(Module1.sNodes.Count == 1, "the node stays open");
+        Expect(ArtNetSend.sNodes.Count == 1, "the node stays open");
         Expect(Host.Display(second, 3) == "127.0.0.1 sub-net 1 port 6", "port display value");
         Host.Activate(second, 0);
-        Expect(Module1.sNodes.Count == 0, "the last closes it");
+        Expect(ArtNetSend.sNodes.Count == 0, "the last closes it");
         Host.Dispose(first);
         Host.Dispose(second);
     }
 
     // No actor receives: a port of a receiving node (type 1) keeps what the peer sends to its universe.
     static void Receiving() {
-        CArtNetPort* port = Module1.GetPort(new in_addr { s_addr = 0x0100007F }, 1, 4, 1);
+        CArtNetPort* port = ArtNetSend.GetPort(new in_addr { s_addr = 0x0100007F }, 1, 4, 1);
         byte[] dmx = Packet(0x5000, 22);
         dmx[14] = 0x14;
         dmx[17] = 4;
         new byte[] { 1, 2, 3, 4 }.CopyTo(dmx, 18);
         Send(dmx);
-        Module1.ReadNode(*(CArtNetNode**)((byte*)port + 4));
+        ArtNetSend.ReadNode(*(CArtNetNode**)((byte*)port + 4));
         Expect(*(int*)((byte*)port + 524) == 4 && *((byte*)port + 12) == 1 && *((byte*)port + 15) == 4, "DMX kept");
-        Module1.ReleasePort(port);
+        ArtNetSend.ReleasePort(port);
     }
 }

@@ -1,4 +1,4 @@
-// The layouts behind Module1's raw offsets (32-bit).
+// The layouts behind ArtNetSend's raw offsets (32-bit).
 using System.Runtime.InteropServices;
 
 [StructLayout(LayoutKind.Sequential, Size = 2232)]
