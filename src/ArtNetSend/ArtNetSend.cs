@@ -173,7 +173,6 @@ internal partial class ArtNetSend {
         return null;
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool HasFreePort(CArtNetNode* node) {
         int freePorts = 4;
         if (*(void**)((byte*)node + 92) != null) {
@@ -306,7 +305,6 @@ internal partial class ArtNetSend {
         }
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool GetPortInfo(CArtNetPort* port, byte* outIPAddress4Bytes, ushort* outSubNet, byte* outPorts, byte* outPortEnable, sbyte* outName256Bytes) {
         CArtNetNode* owner = *(CArtNetNode**)((byte*)port + 4);
         if (owner != null) {
@@ -344,7 +342,6 @@ internal partial class ArtNetSend {
         }
     }
 
-    [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool HexCharToNybble(sbyte c, byte* outNybble) {
         if (c >= '0' && c <= '9') {
             *outNybble = (byte)(c - '0');
