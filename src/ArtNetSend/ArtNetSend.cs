@@ -210,11 +210,7 @@ internal partial class ArtNetSend {
         if (replyCount == artnet_nl_get_length(nodeList)) {
             return 0;
         }
-        if (replyCount == 0) {
-            *(int*)((byte*)node + 2228) = 1;
-        } else {
-            *(int*)((byte*)node + 2228) = replyCount + 1;
-        }
+        *(int*)((byte*)node + 2228) = replyCount + 1;
         return 0;
     }
 
@@ -266,7 +262,6 @@ internal partial class ArtNetSend {
             }
         }
         void* artNetNode = *(void**)((byte*)node + 2216);
-        nodeType = *(int*)((byte*)node + 4);
         if (nodeType == 1) {
             artnet_set_port_addr(artNetNode, inPortIndex, artnet_port_dir_t.ARTNET_OUTPUT_PORT, inArtNetPort);
             byte* status = (byte*)artNetNode + inPortIndex * 1592 + 475;
@@ -360,7 +355,7 @@ internal partial class ArtNetSend {
 
     internal static unsafe void GetActorInfo(void* inParam, ActorInfo* outActorParams) {
         byte* info = (byte*)outActorParams;
-        *(void**)(info + 24) = (void*)sActorName;
+        *(void**)(info + 24) = sActorName;
         *(int*)info = 1668246893;
         *(int*)(info + 8) = 1095652174;
         *(int*)(info + 12) = 256;
