@@ -7,7 +7,7 @@ internal partial class ArtNetSend {
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "malloc", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* @new(uint p0);
+    internal static extern unsafe void* malloc(uint p0);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
@@ -57,7 +57,7 @@ internal partial class ArtNetSend {
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "free", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void delete(void* p0);
+    internal static extern unsafe void free(void* p0);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
@@ -459,7 +459,7 @@ internal partial class ArtNetSend {
     internal static unsafe readonly IntPtr sReplyHandlerProc = Proc(new ReplyHandlerProc(ReplyHandler));
 
     internal static unsafe byte* NewZeroed(uint size) {
-        byte* block = (byte*)@new(size);
+        byte* block = (byte*)malloc(size);
         for (uint index = 0u; index < size; index++) {
             block[index] = 0;
         }
@@ -520,7 +520,7 @@ internal partial class ArtNetSend {
         }
         CloseNode(node);
         sNodes.Remove((IntPtr)node);
-        delete(node);
+        free(node);
     }
 
     internal static unsafe void ReadNode(CArtNetNode* node) {
@@ -581,7 +581,7 @@ internal partial class ArtNetSend {
     }
 
     internal static unsafe void DisposeActorData(IsadoraParameters* ip, void* inActorData) {
-        delete(inActorData);
+        free(inActorData);
     }
 
     internal static unsafe int ActivateActor(IsadoraParameters* ip, ActorInfo* inActorInfo, int inActivate) {
