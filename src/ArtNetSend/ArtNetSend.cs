@@ -7,148 +7,148 @@ internal partial class ArtNetSend {
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "malloc", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* malloc(uint p0);
+    internal static extern unsafe void* malloc(uint size);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_destroy(void* p0);
+    internal static extern unsafe int artnet_destroy(void* node);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* artnet_new(sbyte* p0, int p1);
+    internal static extern unsafe void* artnet_new(sbyte* ip, int verbose);
 
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "inet_ntoa", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe sbyte* inet_ntoa(in_addr p0);
+    internal static extern unsafe sbyte* inet_ntoa(in_addr address);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_nl_get_length(void* p0);
+    internal static extern unsafe int artnet_nl_get_length(void* nodeList);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_start(void* p0);
+    internal static extern unsafe int artnet_start(void* node);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_set_subnet_addr(void* p0, byte p1);
+    internal static extern unsafe int artnet_set_subnet_addr(void* node, byte subnet);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe uint artnet_get_sd(void* p0);
+    internal static extern unsafe uint artnet_get_sd(void* node);
 
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "select", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int select(int p0, fd_set* p1, fd_set* p2, fd_set* p3, timeval* p4);
+    internal static extern unsafe int select(int nfds, fd_set* readfds, fd_set* writefds, fd_set* exceptfds, timeval* timeout);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_set_long_name(void* p0, sbyte* p1);
+    internal static extern unsafe int artnet_set_long_name(void* node, sbyte* name);
 
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "free", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void free(void* p0);
+    internal static extern unsafe void free(void* block);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_set_port_type(void* p0, int p1, artnet_port_settings_t p2, artnet_port_data_code p3);
+    internal static extern unsafe int artnet_set_port_type(void* node, int port, artnet_port_settings_t settings, artnet_port_data_code dataCode);
 
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "strncpy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe sbyte* strncpy(sbyte* p0, sbyte* p1, uint p2);
+    internal static extern unsafe sbyte* strncpy(sbyte* dest, sbyte* src, uint count);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_set_short_name(void* p0, sbyte* p1);
+    internal static extern unsafe int artnet_set_short_name(void* node, sbyte* name);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_stop(void* p0);
+    internal static extern unsafe int artnet_stop(void* node);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_set_port_addr(void* p0, int p1, artnet_port_dir_t p2, byte p3);
+    internal static extern unsafe int artnet_set_port_addr(void* node, int port, artnet_port_dir_t dir, byte addr);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_send_poll(void* p0, sbyte* p1, artnet_ttm_value_t p2);
+    internal static extern unsafe int artnet_send_poll(void* node, sbyte* ip, artnet_ttm_value_t ttm);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_read(void* p0, int p1);
+    internal static extern unsafe int artnet_read(void* node, int timeout);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe artnet_node_entry_s* artnet_nl_first(void* p0);
+    internal static extern unsafe artnet_node_entry_s* artnet_nl_first(void* nodeList);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe byte* artnet_read_dmx(void* p0, int p1, int* p2);
+    internal static extern unsafe byte* artnet_read_dmx(void* node, int port, int* length);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe artnet_node_entry_s* artnet_nl_next(void* p0);
+    internal static extern unsafe artnet_node_entry_s* artnet_nl_next(void* nodeList);
 
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "memmove", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* memmove(void* p0, void* p1, uint p2);
+    internal static extern unsafe void* memmove(void* dest, void* src, uint count);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_send_dmx(void* p0, int p1, short p2, byte* p3, artnet_node_entry_s* p4);
+    internal static extern unsafe int artnet_send_dmx(void* node, int port, short length, byte* data, artnet_node_entry_s* target);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int artnet_disable_port(void* p0, int p1, artnet_port_dir_t p2);
+    internal static extern unsafe int artnet_disable_port(void* node, int port, artnet_port_dir_t dir);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void* artnet_get_nl(void* p0);
+    internal static extern unsafe void* artnet_get_nl(void* node);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
-    internal static extern unsafe int artnet_set_dmx_handler(void* p0, void* p1, void* p2);
+    internal static extern unsafe int artnet_set_dmx_handler(void* node, void* handler, void* data);
 
     [DllImport("artnet", CallingConvention = Cdecl)]
-    internal static extern unsafe int artnet_set_handler(void* p0, artnet_handler_name_t p1, void* p2, void* p3);
+    internal static extern unsafe int artnet_set_handler(void* node, artnet_handler_name_t which, void* handler, void* data);
 
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "strstr", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe sbyte* strstr(sbyte* p0, sbyte* p1);
+    internal static extern unsafe sbyte* strstr(sbyte* haystack, sbyte* needle);
 
     [System.Runtime.InteropServices.DllImport("libc", EntryPoint = "strncat", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe sbyte* strncat(sbyte* p0, sbyte* p1, uint p2);
+    internal static extern unsafe sbyte* strncat(sbyte* dest, sbyte* src, uint count);
 
     [System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "Sleep", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurity]
-    internal static extern void Sleep(uint p0);
+    internal static extern void Sleep(uint milliseconds);
 
     internal static unsafe CArtNetPort* FindPort(CArtNetNode* node, byte inPort) {
         for (uint index = 0u; index < 4u; index++) {
